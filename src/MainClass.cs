@@ -62,7 +62,7 @@ namespace Belnelia.BPC.Windows.AdvancedEditor
                     {
                         string qs = ApplicationDeployment.CurrentDeployment.ActivationUri.ToString();
                         //Parse parameters that are passed in QueryString - this is true for ClickOnce from BPCWebAdmin  
-                        if (qs.IndexOf("&") > 0)
+                        if (qs.IndexOf("?") > 0)
                         {
                             //Reg Exp will populate hash table with keys=values
                             foreach (Match m in Regex.Matches(qs, @"(?<Key>[^=#&?]+)=(?<Value>[^=#&]*)"))
@@ -71,8 +71,8 @@ namespace Belnelia.BPC.Windows.AdvancedEditor
                         }
                         else
                         {
-                            // A query string with no '&' is treated as carrying no parameters, so
-                            // the same defaults as an absent activation address apply.
+                            // An address with no query string carries no parameters, so the same
+                            // defaults as an absent activation address apply.
                             nvc.Add("hostname", ApplicationDeployment.CurrentDeployment.UpdateLocation.Host);
                             nvc.Add("workspace", "BPCWebAdmin");
                         }
@@ -112,11 +112,9 @@ namespace Belnelia.BPC.Windows.AdvancedEditor
                     }
                     else
                     {
-                        // When no form is passed, "form" stays in the collection alongside the
-                        // default form name; it is removed only when it was supplied.
                         formName = nvc["form"].ToString();
-                        nvc.Remove("form");
                     }
+                    nvc.Remove("form");
 
                 }
                 else if (args.Length > 1)
@@ -126,9 +124,8 @@ namespace Belnelia.BPC.Windows.AdvancedEditor
                     workspaceUrl = args[0];
 
                     formName = args[1];
-                    // A fourth or later argument is ignored, and exactly three are needed for the
-                    // key=value string to be parsed.
-                    if (args.Length == 3)
+                    // A fourth or later argument is ignored.
+                    if (args.Length > 2)
                     {
                         //Reg Exp will populate hash table with keys=values
                         foreach (Match m in Regex.Matches(args[2], @"(?<Key>[^=#&?]+)=(?<Value>[^=#&]*)"))
