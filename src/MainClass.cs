@@ -112,7 +112,7 @@ namespace Belnelia.BPC.Windows.AdvancedEditor
                     }
                     else
                     {
-                        formName = nvc["form"].ToString();
+                        formName = nvc["form"];
                     }
                     nvc.Remove("form");
 
